@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Security.Cryptography;
+using System.Text;
+
+public class CryptoSystem : Singleton<CryptoSystem>
+{
+    public string m_keyLocal;
+
+    public static string KeyLocal
+    {
+        get { return Instance.m_keyLocal; }
+    }
+
+    private static Aes CreateAes()
+    {
+        Aes cipher = new AesCryptoServiceProvider();
+        cipher.KeySize = 256;
+        cipher.Mode = CipherMode.CBC;
+        cipher.Key = System.Text.Encoding.UTF8.GetBytes(KeyLocal);
+
+        return cipher;
+    }
+
+    private static Aes CreateAesWithKey(string p_key)
+    {
+        Aes cipher = new AesCryptoServiceProvider();
+        cipher.KeySize = 256;
+        cipher.Mode = CipherMode.CBC;
+        cipher.Key = System.Text.Encoding.UTF8.GetBytes(p_key);
+
+        return cipher;
+    }
+
+    public static string Encryption(string p_text)
+    {
+        byte[] Buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
+        return System.Convert.ToBase64String(EncryptionBytes(Buffer));
+    }
+
+    public static byte[] EncryptionBytes(byte[] p_input)
+    {
+        Aes cipher = CreateAes();
+        ICryptoTransform cryptTransform = cipher.CreateEncryptor();
+        byte[] encrypted = cryptTransform.TransformFinalBlock(p_input, 0, p_input.Length);
+        byte[] iv = cipher.IV;
+        byte[] output = new byte[iv.Length + encrypted.Length];
+        System.Buffer.BlockCopy(iv, 0, output, 0, iv.Length);
+        System.Buffer.BlockCopy(encrypted, 0, output, iv.Length, encrypted.Length);
+        return output;
+    }
+
+    public static string EncryptionWithKey(string p_text, string p_key)
+    {
+        byte[] Buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
+
+        Aes cipher = CreateAesWithKey(p_key);
+
+        ICryptoTransform cryptTransform = cipher.CreateEncryptor();
+        return System.Convert.ToBase64String(cryptTransform.TransformFinalBlock(Buffer, 0, Buffer.Length));
+    }
+
+    public static string Decryption(string cypherText)
+    {
+        byte[] Buffer = System.Convert.FromBase64String(cypherText);
+        return System.Text.Encoding.Unicode.GetString(DecryptionBytes(Buffer));
+    }
+
+    public static byte[] DecryptionBytes(byte[] p_input)
+    {
+        Aes cipher = CreateAes();
+        int ivLength = cipher.BlockSize / 8;
+        byte[] iv = new byte[ivLength];
+        System.Buffer.BlockCopy(p_input, 0, iv, 0, ivLength);
+        cipher.IV = iv;
+        ICryptoTransform cryptTransform = cipher.CreateDecryptor();
+        return cryptTransform.TransformFinalBlock(p_input, ivLength, p_input.Length - ivLength);
+    }
+}

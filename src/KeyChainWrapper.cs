@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// GetValue always returns null and SetValue always returns false. Nothing is stored.
+/// </summary>
+public static class KeychainWrapper
+{
+    public static string GetValue(string p_key)
+    {
+        return null;
+    }
+    
+    public static bool SetValue(string p_value, string p_key)
+    {
+        return false;
+    }
+}

@@ -2,6 +2,20 @@ using System;
 using UnityEngine;
 using UnityEngine.U2D;
 
+public class KillEvent
+{
+}
+
+public class DestroyLineEvent
+{
+    public int m_type;
+
+    public DestroyLineEvent(int p_type)
+    {
+        m_type = p_type;
+    }
+}
+
 public class Collision : MonoBehaviour
 {
     public SpriteRenderer m_body;

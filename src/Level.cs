@@ -10,6 +10,13 @@ public class Level
     public Color m_colorIndestructible;
 }
 
+public enum LaserShape
+{
+    Normal,
+    Hole,
+    Tiny
+}
+
 [System.Serializable]
 public class PatternElement
 {

@@ -234,6 +234,11 @@ public class GameOverController : MonoBehaviour
     }
     private void CheckReview()
     {
+        if (!Game.User.m_like && Game.User.m_level >= Game.User.m_askLike)
+        {
+            PopupView.CreateDialogPopup(LanguageManager.GetStringForKey("popup.like.title"), LanguageManager.GetStringForKey("popup.like.text"),
+                LanguageManager.GetStringForKey("button.yes"), LanguageManager.GetStringForKey("button.no"), gameObject);
+        }
     }
 
     public void HandleEvent(DialogPopupEvent p_event)

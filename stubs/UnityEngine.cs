@@ -292,7 +292,12 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Engine.world.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).FirstOrDefault();
+            return FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.world.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
         }
     }
 
@@ -332,7 +337,12 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            var component = (T)Activator.CreateInstance(typeof(T));
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             comps.Add(component);
             Engine.Refresh(this);

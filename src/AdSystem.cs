@@ -28,9 +28,20 @@ public class AdSystem : Singleton<AdSystem>
     void Awake()
     {
         DontDestroyOnLoad(gameObject);
+    }
+
+    void OnEnable()
+    {
         IronSourceEvents.onInterstitialAdClosedEvent += OnSkippableVideoClosed;
         IronSourceEvents.onRewardedVideoAdRewardedEvent += OnVideoRewarded;
         IronSourceEvents.onRewardedVideoAdClosedEvent += OnVideoClosed;
+    }
+
+    void OnDisable()
+    {
+        IronSourceEvents.onInterstitialAdClosedEvent -= OnSkippableVideoClosed;
+        IronSourceEvents.onRewardedVideoAdRewardedEvent -= OnVideoRewarded;
+        IronSourceEvents.onRewardedVideoAdClosedEvent -= OnVideoClosed;
     }
 
     public static bool IsReadySkippableVideo()

@@ -56,7 +56,11 @@ public class CryptoSystem : Singleton<CryptoSystem>
         Aes cipher = CreateAesWithKey(p_key);
 
         ICryptoTransform cryptTransform = cipher.CreateEncryptor();
-        return System.Convert.ToBase64String(cryptTransform.TransformFinalBlock(Buffer, 0, Buffer.Length));
+        byte[] encrypted = cryptTransform.TransformFinalBlock(Buffer, 0, Buffer.Length);
+        byte[] output = new byte[cipher.IV.Length + encrypted.Length];
+        System.Buffer.BlockCopy(cipher.IV, 0, output, 0, cipher.IV.Length);
+        System.Buffer.BlockCopy(encrypted, 0, output, cipher.IV.Length, encrypted.Length);
+        return System.Convert.ToBase64String(output);
     }
 
     public static string Decryption(string cypherText)

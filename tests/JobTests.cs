@@ -45,7 +45,7 @@ public class JobTests : GameTest
         string secret = CryptoSystem.Encryption("hello");
         Assert.NotEqual(secret, CryptoSystem.Encryption("hello"));
         Assert.Equal("hello", CryptoSystem.Decryption(secret));
-        Assert.Equal(16, Convert.FromBase64String(CryptoSystem.EncryptionWithKey("hello", GameScenes.SaveKey)).Length);
+        Assert.Equal("hello", CryptoSystem.Decryption(CryptoSystem.EncryptionWithKey("hello", GameScenes.SaveKey)));
     }
 
     [Fact]

@@ -30,7 +30,7 @@ public class Move : MonoBehaviour
 
     void Update()
     {
-        int _test = 1;
+        int _sign = 1;
         // With _reverse > 0, motion flips after _reverse seconds and the object is destroyed after
         // 10 s. With 0 it moves forever.
         if(_reverse > 0)
@@ -38,7 +38,7 @@ public class Move : MonoBehaviour
             _time += Time.deltaTime;
             if (_time > _reverse)
             {
-                _test = -1;
+                _sign = -1;
             }
             if (_time > 10.0f)
             {
@@ -47,6 +47,6 @@ public class Move : MonoBehaviour
         }
 
 
-        _transform.position += _direction * m_speed * Time.deltaTime * _test;
+        _transform.position += _direction * m_speed * Time.deltaTime * _sign;
     }
 }

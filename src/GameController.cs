@@ -112,7 +112,7 @@ public class GameController : MonoBehaviour
         _levelObjective = 0f;
         while (time < totalDurationOfLevel)
         {
-            int random = Random.Range(0, Mathf.Min((10 + (int)(Bloop.Game.User.m_level * 3)), Bloop.Game.Data.m_patterns.Count));
+            int random = Random.Range(0, Mathf.Min(10 + Bloop.Game.User.m_level * 3, Bloop.Game.Data.m_patterns.Count));
             Pattern p = Bloop.Game.Data.m_patterns[random];
             time += p.Duration / diff - OffsetBetweenPattern / diff;
 
@@ -353,7 +353,6 @@ public class GameController : MonoBehaviour
 
                         // pattern
                         int pOffset = Random.Range(0, 2) == 0 ? Random.Range(40, 140) : Random.Range(-40, -140);
-                        float pPattern = pOffset;
 
                         // line
                         float lSpeed = Bloop.Game.User.m_coefDifficulty * Mathf.Lerp(3.5f, 10f, Bloop.Game.User.m_level / 50f) + _time / 20f;
@@ -363,7 +362,7 @@ public class GameController : MonoBehaviour
                         {
                             PatternElement e = p.m_elements[s];
 
-                            float fAngle = pPattern + e.m_offset;
+                            float fAngle = pOffset + e.m_offset;
                             float fSpeed = e.m_speedModifier > 0f ? lSpeed * e.m_speedModifier : lSpeed;
                             float fDist = 14f + e.m_distanceOffset;
                             int fType = e.m_type;

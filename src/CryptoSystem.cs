@@ -33,8 +33,8 @@ public class CryptoSystem : Singleton<CryptoSystem>
 
     public static string Encryption(string p_text)
     {
-        byte[] Buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
-        return System.Convert.ToBase64String(EncryptionBytes(Buffer));
+        byte[] buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
+        return System.Convert.ToBase64String(EncryptionBytes(buffer));
     }
 
     public static byte[] EncryptionBytes(byte[] p_input)
@@ -51,12 +51,12 @@ public class CryptoSystem : Singleton<CryptoSystem>
 
     public static string EncryptionWithKey(string p_text, string p_key)
     {
-        byte[] Buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
+        byte[] buffer = System.Text.Encoding.Unicode.GetBytes(p_text);
 
         Aes cipher = CreateAesWithKey(p_key);
 
         ICryptoTransform cryptTransform = cipher.CreateEncryptor();
-        byte[] encrypted = cryptTransform.TransformFinalBlock(Buffer, 0, Buffer.Length);
+        byte[] encrypted = cryptTransform.TransformFinalBlock(buffer, 0, buffer.Length);
         byte[] output = new byte[cipher.IV.Length + encrypted.Length];
         System.Buffer.BlockCopy(cipher.IV, 0, output, 0, cipher.IV.Length);
         System.Buffer.BlockCopy(encrypted, 0, output, cipher.IV.Length, encrypted.Length);
@@ -65,8 +65,8 @@ public class CryptoSystem : Singleton<CryptoSystem>
 
     public static string Decryption(string cypherText)
     {
-        byte[] Buffer = System.Convert.FromBase64String(cypherText);
-        return System.Text.Encoding.Unicode.GetString(DecryptionBytes(Buffer));
+        byte[] buffer = System.Convert.FromBase64String(cypherText);
+        return System.Text.Encoding.Unicode.GetString(DecryptionBytes(buffer));
     }
 
     public static byte[] DecryptionBytes(byte[] p_input)

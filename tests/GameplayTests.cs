@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class JobTests : GameTest
+public class GameplayTests : GameTest
 {
     [Fact]
     public void BootStartsANewUserAndTheNextBootReadsTheEncryptedSaveBack()

@@ -44,7 +44,8 @@ public static class GameScenes
                 Obstacle hole = lines.FirstOrDefault(o => o.Type == 2);
                 if (hole != null && System.Array.IndexOf(lines, hole) <= System.Array.IndexOf(lines, line))
                 {
-                    Vector3 side = new Vector3(-Direction(hole).y, Direction(hole).x, 0f);
+                    Vector3 across = Direction(hole);
+                    Vector3 side = new Vector3(-across.y, across.x, 0f);
                     toward = side.x * toward.x + side.y * toward.y >= 0f ? side : side * -1f;
                 }
                 int type = line.Type == 1 ? 1 : 0;
